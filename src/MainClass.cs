@@ -43,21 +43,21 @@ namespace MakePublic
 						foreach (var item in types.Methods)
 						{
 							if (item.Name == memberName)
-								item.Attributes = MethodAttributes.Public;
+								item.IsPublic = true;
 						}
 						foreach (var item in types.Fields)
 						{
 							if (item.Name == memberName)
-								item.Attributes = FieldAttributes.Public;
+								item.IsPublic = true;
 						}
 						foreach (var item in types.Properties)
 						{
 							if (item.Name == memberName) 
 							{
 								if (item.GetMethod != null)
-									item.GetMethod.Attributes = MethodAttributes.Public;
+									item.GetMethod.IsPublic = true;
 								if (item.SetMethod != null)
-									item.SetMethod.Attributes = MethodAttributes.Public;
+									item.SetMethod.IsPublic = true;
 							}
 						}
 

@@ -46,8 +46,8 @@ namespace MakePublic.Tests
 				var method = type.Methods.Single(m => m.Name == "Twice");
 				var field = type.Fields.Single(f => f.Name == "counter");
 				var property = type.Properties.Single(p => p.Name == "Value");
-				Assert.True(method.IsPublic);
-				Assert.True(field.IsPublic);
+				Assert.True(method.IsPublic && method.IsStatic);
+				Assert.True(field.IsPublic && field.IsStatic);
 				Assert.True(property.GetMethod.IsPublic && property.SetMethod.IsPublic);
 			}
 			Assert.Equal(original, File.ReadAllBytes(file + ".backup"));
