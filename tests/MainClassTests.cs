@@ -10,7 +10,7 @@ namespace MakePublic.Tests
 	{
 		private static int Twice (int x) { return x * 2; }
 		private static int counter = 5;
-		private int Value { get; set; }
+		private static int Value { get; set; }
 	}
 
 	public class MainClassTests
@@ -48,7 +48,7 @@ namespace MakePublic.Tests
 				var property = type.Properties.Single(p => p.Name == "Value");
 				Assert.True(method.IsPublic && method.IsStatic);
 				Assert.True(field.IsPublic && field.IsStatic);
-				Assert.True(property.GetMethod.IsPublic && property.SetMethod.IsPublic);
+				Assert.All(new[] { property.GetMethod, property.SetMethod }, m => Assert.True(m.IsPublic && m.IsStatic && m.IsSpecialName));
 			}
 			Assert.Equal(original, File.ReadAllBytes(file + ".backup"));
 		}
