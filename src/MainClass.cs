@@ -36,21 +36,21 @@ namespace MakePublic
 					byte[] data = File.ReadAllBytes(filepath);
 					var dll = AssemblyDefinition.ReadAssembly(new MemoryStream(data));
 					// Cecil expects the namespace-qualified type name here.
-					var types = dll.MainModule.GetType(className);
+					var type = dll.MainModule.GetType(className);
 
-					if(types != null) {
+					if(type != null) {
 
-						foreach (var item in types.Methods)
+						foreach (var item in type.Methods)
 						{
 							if (item.Name == memberName)
 								item.IsPublic = true;
 						}
-						foreach (var item in types.Fields)
+						foreach (var item in type.Fields)
 						{
 							if (item.Name == memberName)
 								item.IsPublic = true;
 						}
-						foreach (var item in types.Properties)
+						foreach (var item in type.Properties)
 						{
 							if (item.Name == memberName) 
 							{
